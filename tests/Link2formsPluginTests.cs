@@ -92,5 +92,33 @@ namespace Lanteno.Link2formsActPlugin.Tests
             app.ApplicationState.CurrentContact = new Contact { ID = Guid.NewGuid() };
             Assert.True(Opens(url + app.ApplicationState.CurrentContact.ID, () => app.Click(button)));
         }
+
+        [Fact]
+        public void QuoteButton()
+        {
+            app.Logon();
+            app.ShowView("Act.UI.IContactDetailView");
+            Assert.Equal(0, Buttons("Opportunity Detail Toolbar", "L2f_quote"));
+
+            app.ShowView("Act.UI.IOpportunityDetailView");
+            app.ShowView("Act.UI.IOpportunityDetailView");
+            app.Logon();
+            app.ShowView("Act.UI.IOpportunityDetailView");
+            Assert.Equal(1, Buttons("Opportunity Detail Toolbar", "L2f_quote"));
+        }
+
+        [Fact]
+        public void QuoteClick()
+        {
+            app.Logon();
+            app.ShowView("Act.UI.IOpportunityDetailView");
+            var button = (CommandBarButton)app.Explorer.CommandBarCollection["Opportunity Detail Toolbar"].ControlCollection["L2f_quote"];
+            var url = "https://app.formshub.example/Quotes/ManageNexusQuote/";
+
+            Assert.Equal(1, MessageBoxes(() => Assert.False(Opens(url + Guid.Empty, () => app.Click(button)))));
+
+            app.ApplicationState.CurrentOpportunity = new Opportunity { ID = Guid.NewGuid() };
+            Assert.True(Opens(url + app.ApplicationState.CurrentOpportunity.ID, () => app.Click(button)));
+        }
     }
 }
