@@ -79,18 +79,27 @@ namespace Lanteno.Link2formsActPlugin.Tests
             Assert.Equal(1, Buttons("Contact Detail Toolbar", "L2f_link2forms"));
         }
 
-        [Fact]
-        public void Link2formsClick()
+        // Logs on, shows the view and clicks the button with command on barName: with nothing
+        // selected a message box shows and nothing opens; once select has set an ID, url + ID opens.
+        private void ClickOpensOrAsks(string view, string barName, string command, string url, Action<Guid> select)
         {
             app.Logon();
-            app.ShowView("Act.UI.IContactDetailView");
-            var button = (CommandBarButton)app.Explorer.CommandBarCollection["Contact Detail Toolbar"].ControlCollection["L2f_link2forms"];
-            var url = "https://app.formshub.example/Forms/Submissions/CreateFromContact/";
+            app.ShowView(view);
+            var button = (CommandBarButton)app.Explorer.CommandBarCollection[barName].ControlCollection[command];
 
             Assert.Equal(1, MessageBoxes(() => Assert.False(Opens(url + Guid.Empty, () => app.Click(button)))));
 
-            app.ApplicationState.CurrentContact = new Contact { ID = Guid.NewGuid() };
-            Assert.True(Opens(url + app.ApplicationState.CurrentContact.ID, () => app.Click(button)));
+            var id = Guid.NewGuid();
+            select(id);
+            Assert.True(Opens(url + id, () => app.Click(button)));
+        }
+
+        [Fact]
+        public void Link2formsClick()
+        {
+            ClickOpensOrAsks("Act.UI.IContactDetailView", "Contact Detail Toolbar", "L2f_link2forms",
+                "https://app.formshub.example/Forms/Submissions/CreateFromContact/",
+                id => app.ApplicationState.CurrentContact = new Contact { ID = id });
         }
 
         [Fact]
@@ -110,15 +119,9 @@ namespace Lanteno.Link2formsActPlugin.Tests
         [Fact]
         public void QuoteClick()
         {
-            app.Logon();
-            app.ShowView("Act.UI.IOpportunityDetailView");
-            var button = (CommandBarButton)app.Explorer.CommandBarCollection["Opportunity Detail Toolbar"].ControlCollection["L2f_quote"];
-            var url = "https://app.formshub.example/Quotes/ManageNexusQuote/";
-
-            Assert.Equal(1, MessageBoxes(() => Assert.False(Opens(url + Guid.Empty, () => app.Click(button)))));
-
-            app.ApplicationState.CurrentOpportunity = new Opportunity { ID = Guid.NewGuid() };
-            Assert.True(Opens(url + app.ApplicationState.CurrentOpportunity.ID, () => app.Click(button)));
+            ClickOpensOrAsks("Act.UI.IOpportunityDetailView", "Opportunity Detail Toolbar", "L2f_quote",
+                "https://app.formshub.example/Quotes/ManageNexusQuote/",
+                id => app.ApplicationState.CurrentOpportunity = new Opportunity { ID = id });
         }
     }
 }
